@@ -1,0 +1,8 @@
+namespace FenmeTor
+{
+    public enum ApplicationMessages
+    {
+        ApplicationClosing,
+        Connected
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace FenmeTor
+{
+    public interface ILightWeakEventManager
+    {
+        void Register(ApplicationMessages message, Action callback);
+        void Send(ApplicationMessages message);
+    }
+}

@@ -1,0 +1,7 @@
+namespace FenmeTor.Services
+{
+    public interface IGoogleReaderService
+    {
+        GoogleReaderConnector Connector { get; }
+    }
+}
