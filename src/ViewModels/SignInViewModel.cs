@@ -1,4 +1,4 @@
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using FenmeTor.Services;
 using FenmeTor.ViewModels.Base;
 using NLog;
