@@ -175,10 +175,12 @@ namespace FenmeTor
                                 bool isSelected = bool.Parse(await sr.ReadLineAsync());
 
                                 // An id that matches no available service yields a null package,
-                                // and the account is still added with it.
+                                // and the account is skipped: Persist needs its package.
                                 IShareServicePackage servicePackage =
                                     _servicesProvider.AvailableServices.FirstOrDefault(
                                         s => s.ServiceId.ToString() == serviceId);
+                                if (servicePackage == null)
+                                    continue;
                                 ShareServiceAccount account = new ShareServiceAccount(servicePackage)
                                                               {
                                                                   UserName = login,
