@@ -15,8 +15,6 @@ namespace FenmeTor
 
         public App()
         {
-            // Built before Run: the OptionsManager constructor blocks on Load().Wait(), which would
-            // never come back under the dispatcher's SynchronizationContext.
             _optionsManager = new OptionsManager(new ShareServicesProvider(), _eventManager);
             var gService = new GoogleReaderService(ConfigurationManager.AppSettings["ClientLoginUrl"]);
             _signInViewModel = new SignInViewModel(_optionsManager, _eventManager, gService);

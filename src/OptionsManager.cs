@@ -46,8 +46,9 @@ namespace FenmeTor
             LeftColumnWidth = new GridLength(200);
             MiddleColumnWidth = new GridLength(340);
 
-            //Replace default Options with persisted user Options
-            Load().Wait();
+            //Replace default Options with persisted user Options; Load runs on the thread pool so
+            //its awaits never wait for a UI thread that is blocked here.
+            Task.Run(() => Load()).Wait();
 
             // The timer is created only after Load so its first interval uses the persisted
             // RefreshFrequency; the RefreshFrequency setter skips the timer while it is still null
