@@ -57,9 +57,10 @@ namespace FenmeTor
             _dispatcher.Tick += dispatcher_Tick;
             _dispatcher.Start();
 
-            // Settings are saved when the application signals it is closing.
+            // Settings are saved when the application signals it is closing, and the sender waits
+            // until the file is written.
             _eventManager.Register(ApplicationMessages.ApplicationClosing,
-                                   async () => await Persist());
+                                   () => Task.Run(() => Persist()).Wait());
         }
 
         public string AccentColorCode { get; set; }
