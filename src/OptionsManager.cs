@@ -129,10 +129,8 @@ namespace FenmeTor
 
         private static bool IsRunningWindows7OrHigher
         {
-            // True only for major version 6 with minor 1 or more; any other major version yields
-            // false.
-            get { return Environment.OSVersion.Version.Major == 6 
-                && Environment.OSVersion.Version.Minor >= 1; }
+            // True for version 6.1 (Windows 7) and every later version.
+            get { return Environment.OSVersion.Version >= new Version(6, 1); }
         }
 
         /// <summary>
